@@ -1,0 +1,10 @@
+using System;
+
+namespace EnigmaticThunder.Util
+{
+    [AttributeUsage(AttributeTargets.Method)]
+    public class ManualNetworkRegistrationAttribute : Attribute
+    {
+
+    }
+}

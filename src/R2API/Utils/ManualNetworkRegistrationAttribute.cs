@@ -1,0 +1,9 @@
+using System;
+
+namespace R2API.Utils
+{
+    [AttributeUsage(AttributeTargets.Method)]
+    public class ManualNetworkRegistrationAttribute : Attribute
+    {
+    }
+}
