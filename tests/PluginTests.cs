@@ -31,6 +31,21 @@ public class PluginTests
     public void SkinMaterialsCarryTheGameShader() =>
         Assert.All(LoaderSkins[1].rendererInfos, info => Assert.Equal("Hopoo Games/Deferred/Standard", info.defaultMaterial.shader.name));
 
+    [Fact]
+    public void MissingLoaderBodyIsLoggedAndSkinDefAwakeUnhooked()
+    {
+        GameObject body = BodyCatalog.FindBodyPrefab("LoaderBody");
+        TextWriter console = Console.Out;
+        StringWriter log = new();
+        body.name = "OtherBody";
+        Console.SetOut(log);
+        typeof(ElysiumLoaderPlugin).GetMethod("BodyCatalogInit", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+        Console.SetOut(console);
+        body.name = "LoaderBody";
+        Assert.Contains("Failed to add \"ElysiumLoader\" skin to \"LoaderBody\"", log.ToString());
+        Assert.ThrowsAny<Exception>(() => ScriptableObject.CreateInstance<SkinDef>());
+    }
+
     [Theory]
     [InlineData("R2API.Utils")]
     [InlineData("EnigmaticThunder.Util")]

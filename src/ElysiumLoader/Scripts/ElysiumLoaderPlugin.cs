@@ -26,6 +26,7 @@ namespace ElysiumLoader{
         private void Awake(){
             
             Instance = this;
+            InstanceLogger = Logger;
             
             Assembly thisAssembly = Assembly.GetExecutingAssembly();
             using (Stream assembly = thisAssembly.GetManifestResourceStream("ElysiumLoader.prinolorelysiumloader"))
