@@ -31,6 +31,18 @@ public class PluginTests
     public void SkinMaterialsCarryTheGameShader() =>
         Assert.All(LoaderSkins[1].rendererInfos, info => Assert.Equal("Hopoo Games/Deferred/Standard", info.defaultMaterial.shader.name));
 
+    [Theory]
+    [InlineData("en")]
+    [InlineData("fr")]
+    public void SkinNameComesFromTheLanguage(string name)
+    {
+        Language language = new(name);
+        language.LoadStrings();
+        string token = LoaderSkins[1].nameToken;
+        Assert.NotEqual("ElysiumLoader", token);
+        Assert.Equal("ElysiumLoader", language.GetLocalizedStringByToken(token));
+    }
+
     [Fact]
     public void MissingLoaderBodyIsLoggedAndSkinDefAwakeUnhooked()
     {

@@ -99,7 +99,7 @@ namespace ElysiumLoader{
 
                 android18Skin.icon = assetBundle.LoadAsset<Sprite>("Assets\\SkinMods\\ElysiumLoader\\Icons\\ElysiumLoaderIcon.png");
                 android18Skin.name = skinName;
-                android18Skin.nameToken = "ElysiumLoader";
+                android18Skin.nameToken = "PRINOLOR_SKIN_ELYSIUMLOADER_NAME";
                 android18Skin.rootObject = modelBase;
 
                 android18Skin.baseSkins = new[]{
