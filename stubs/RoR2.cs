@@ -41,7 +41,7 @@ public static class BodyCatalog
         foreach (string part in (string[])["LoaderMesh", "LoaderRobeMesh", "LoaderMechMesh"])
         {
             GameObject child = new(part);
-            child.AddComponent<Renderer>().name = part;
+            child.AddComponent<Renderer>();
             child.transform.SetParent(model.transform);
         }
         model.AddComponent<ModelSkinController>().skins = [new() { name = "skinLoaderDefault", nameToken = "LOADER_SKIN_DEFAULT_NAME", rendererInfos = [], meshReplacements = [] }];

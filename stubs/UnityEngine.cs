@@ -25,7 +25,7 @@ public class GameObject : Object
 
     public T AddComponent<T>() where T : Component, new()
     {
-        T component = new() { gameObject = this };
+        T component = new() { gameObject = this, name = name };
         components.Add(component);
         CallAwake(component);
         return component;
