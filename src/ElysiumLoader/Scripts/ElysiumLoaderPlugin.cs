@@ -95,22 +95,22 @@ namespace ElysiumLoader{
                 
                 Renderer[] renderers = modelBase.GetComponentsInChildren<Renderer>(true);
 
-                SkinDef android18Skin = ScriptableObject.CreateInstance<SkinDef>();
+                SkinDef skin = ScriptableObject.CreateInstance<SkinDef>();
 
-                android18Skin.icon = assetBundle.LoadAsset<Sprite>("Assets\\SkinMods\\ElysiumLoader\\Icons\\ElysiumLoaderIcon.png");
-                android18Skin.name = skinName;
-                android18Skin.nameToken = "PRINOLOR_SKIN_ELYSIUMLOADER_NAME";
-                android18Skin.rootObject = modelBase;
+                skin.icon = assetBundle.LoadAsset<Sprite>("Assets\\SkinMods\\ElysiumLoader\\Icons\\ElysiumLoaderIcon.png");
+                skin.name = skinName;
+                skin.nameToken = "PRINOLOR_SKIN_ELYSIUMLOADER_NAME";
+                skin.rootObject = modelBase;
 
-                android18Skin.baseSkins = new[]{
+                skin.baseSkins = new[]{
                     skinController.skins[0]
                 };
 
-                android18Skin.unlockableDef = null;
+                skin.unlockableDef = null;
 
-                android18Skin.gameObjectActivations = Array.Empty<SkinDef.GameObjectActivation>();
+                skin.gameObjectActivations = Array.Empty<SkinDef.GameObjectActivation>();
 
-                android18Skin.rendererInfos = new CharacterModel.RendererInfo[]{
+                skin.rendererInfos = new CharacterModel.RendererInfo[]{
                     new CharacterModel.RendererInfo{
                         defaultMaterial = assetBundle.LoadAsset<Material>("Assets/Resources/marE.Loader.mat"),
                         defaultShadowCastingMode = ShadowCastingMode.On,
@@ -132,7 +132,7 @@ namespace ElysiumLoader{
                     }
                 };
 
-                android18Skin.meshReplacements = new[]{
+                skin.meshReplacements = new[]{
                     new SkinDef.MeshReplacement{
                         mesh = assetBundle.LoadAsset<Mesh>("Assets\\SkinMods\\ElysiumLoader\\Meshes\\E.Loader_Body.new.mesh"),
                         renderer = renderers[2]
@@ -147,12 +147,12 @@ namespace ElysiumLoader{
                     }
                 };
 
-                android18Skin.minionSkinReplacements = Array.Empty<SkinDef.MinionSkinReplacement>();
+                skin.minionSkinReplacements = Array.Empty<SkinDef.MinionSkinReplacement>();
 
-                android18Skin.projectileGhostReplacements = Array.Empty<SkinDef.ProjectileGhostReplacement>();
+                skin.projectileGhostReplacements = Array.Empty<SkinDef.ProjectileGhostReplacement>();
                 
                 Array.Resize(ref skinController.skins, skinController.skins.Length + 1);
-                skinController.skins[skinController.skins.Length - 1] = android18Skin;
+                skinController.skins[skinController.skins.Length - 1] = skin;
                 BodyCatalog.skins[(int)BodyCatalog.FindBodyIndex(bodyPrefab)] = skinController.skins;
             }
 
