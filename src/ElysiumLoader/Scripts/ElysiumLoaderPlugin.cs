@@ -29,9 +29,9 @@ namespace ElysiumLoader{
             InstanceLogger = Logger;
             
             Assembly thisAssembly = Assembly.GetExecutingAssembly();
-            using (Stream assembly = thisAssembly.GetManifestResourceStream("ElysiumLoader.prinolorelysiumloader"))
+            using (Stream stream = thisAssembly.GetManifestResourceStream("ElysiumLoader.prinolorelysiumloader"))
             {
-                assetBundle = AssetBundle.LoadFromStream(assembly);
+                assetBundle = AssetBundle.LoadFromStream(stream);
             }
             
             BodyCatalog.availability.CallWhenAvailable(BodyCatalogInit);
